@@ -48,7 +48,6 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public IEnumerator steps;
-            public int frame;
         }
 
         // An empty scene, time and input as at the start
@@ -79,6 +78,7 @@ namespace UnityEngine
         {
             Input.down = Input.pressed;
             Input.pressed = new HashSet<KeyCode>();
+            Routine[] due = routines.ToArray(); // those started in this frame wait for the next
             foreach (MonoBehaviour b in Behaviours())
                 if (!b.started && b.enabled && b.gameObject.activeInHierarchy)
                 {
@@ -89,9 +89,9 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Behaviours())
                 if (b.started && b.enabled && b.gameObject.activeInHierarchy)
                     Send(b, "Update");
-            foreach (Routine r in routines.ToArray())
+            foreach (Routine r in due)
             {
-                if (r.frame == frameCount || !routines.Contains(r))
+                if (!routines.Contains(r))
                     continue;
                 if (!r.owner.gameObject.activeInHierarchy || !r.steps.MoveNext())
                     routines.Remove(r);

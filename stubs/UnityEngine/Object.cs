@@ -113,7 +113,7 @@ namespace UnityEngine
         public void StartCoroutine(IEnumerator routine)
         {
             if (routine.MoveNext())
-                Host.routines.Add(new Host.Routine { owner = this, steps = routine, frame = Host.frameCount });
+                Host.routines.Add(new Host.Routine { owner = this, steps = routine });
         }
 
         // Calls the named method, private ones too, and runs what it returns when that is a coroutine
