@@ -166,6 +166,12 @@ public class GameManager : MonoBehaviour
         return result;
     }
 
+    // The Play button's handler: starts the paused game
+    public void StartGame()
+    {
+        Time.timeScale = 1;
+    }
+
     public void FadeOut(Gate.Direction exitGate)
     {
         counter = 0;
@@ -260,7 +266,7 @@ public class GameManager : MonoBehaviour
 
     IEnumerator WaitForStuff(Gate.Direction exitGate)
     {
-        while (counter <= fadeTimer)
+        while (counter < fadeTimer)
         {
             counter++;
             fadeScreen.color = new Color(1.0f, 1.0f, 1.0f, fadeScreen.color.a + (1.0f / fadeTimer));
@@ -281,7 +287,7 @@ public class GameManager : MonoBehaviour
         remove = GameObject.FindGameObjectsWithTag("Powerup");
         for (int i = 0; i < remove.Length; i++)
             Destroy(remove[i]);
-        Spawner.Reset(roomsTravelled);
+        Spawner.Reset(roomsTravelled + 1);
         while (player.moving)
             yield return null;
         Move(exitGate);

@@ -14,4 +14,10 @@ public class MuteButton : MonoBehaviour
     {
         gameObject.GetComponent<Image>().color = new Color(1, 1, 1, 0.2f + AudioListener.volume * 0.8f);
     }
+
+    // The Mute button's handler: turns the sound off and on
+    public void ToggleMute()
+    {
+        AudioListener.volume = AudioListener.volume > 0 ? 0 : 1;
+    }
 }
