@@ -156,9 +156,13 @@ public class JobTests
         Controller.ChangeAttack(System.Enum.Parse<GameManager.AttackType>(symbol));
         string unlocked = Play("wait 41", "mouse 0 384", "hold Fire1 1", "wait 60", "hold Fire1 0", "show");
         Assert.Equal("East Gate: lock none, hidden", Line(unlocked, "East Gate"));
+        GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
         string fading = Play("hold Horizontal -1", "wait 40", "show");
         Assert.Matches("^fade: 0.[1-9]", Line(fading, "fade"));
-        string entered = Play("hold Horizontal 0", "wait 340", "show");
+        string zooming = Play("hold Horizontal 0", "wait 150", "show");
+        Assert.Matches(@"^camera: .* size [23][0-9]\.", Line(zooming, "camera"));
+        string entered = Play("wait 190", "show");
+        Assert.All(enemies, enemy => Assert.True(enemy == null));
         Assert.Equal("room: Currently in Room (-1, 0)", Line(entered, "room"));
         Assert.Equal("key hint: The next Key is 2 rooms North.", Line(entered, "key hint"));
         Assert.StartsWith("player: (95.0, 37.5)", Line(entered, "player"));
