@@ -90,12 +90,8 @@ namespace UnityEngine
                 if (b.started && b.enabled && b.gameObject.activeInHierarchy)
                     Send(b, "Update");
             foreach (Routine r in due)
-            {
-                if (!routines.Contains(r))
-                    continue;
                 if (!r.owner.gameObject.activeInHierarchy || !r.steps.MoveNext())
                     routines.Remove(r);
-            }
             foreach (GameObject go in doomed)
                 Kill(go);
             doomed.Clear();
@@ -104,9 +100,9 @@ namespace UnityEngine
             frameCount++;
         }
 
-        static List<MonoBehaviour> Behaviours() => Live().SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
+        static List<MonoBehaviour> Behaviours() => Live().SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
 
-        static IEnumerable<GameObject> Live() => objects.Where(o => o.inScene && o.activeInHierarchy);
+        internal static IEnumerable<GameObject> Live() => objects.Where(o => o.inScene && o.activeInHierarchy);
 
         internal static List<Collider2D> Colliders() => Live().SelectMany(o => o.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
 

@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine: objects, components and behaviours, with only the members the game calls.
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -87,8 +88,8 @@ namespace UnityEngine
             return default;
         }
 
-        public static GameObject FindGameObjectWithTag(string tag) => Host.objects.Find(o => o.tag == tag && o.inScene && o.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Host.objects.FindAll(o => o.tag == tag && o.inScene && o.activeInHierarchy).ToArray();
+        public static GameObject FindGameObjectWithTag(string tag) => Host.Live().FirstOrDefault(o => o.tag == tag);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Host.Live().Where(o => o.tag == tag).ToArray();
     }
 
     public class Component : Object
