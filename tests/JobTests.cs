@@ -86,6 +86,18 @@ public class JobTests
     }
 
     [Fact]
+    public void ElectricSideSparksFanOutInFrontOfAHorizontalAim()
+    {
+        Start(7);
+        Play("click Play", "wait 1");
+        Controller.ChangeAttack(GameManager.AttackType.Electric);
+        Play("wait 100", "mouse 1024 384", "hold Fire1 1", "wait 1", "hold Fire1 0", "wait 12");
+        GameObject[] sparks = GameObject.FindGameObjectsWithTag("Weapon");
+        Assert.Equal(3, sparks.Length);
+        Assert.All(sparks, spark => Assert.InRange(spark.GetComponent<Rigidbody2D>().velocity.normalized.x, 0.85f, 1));
+    }
+
+    [Fact]
     public void EnemiesComeChaseAndHurtThePlayerAndDieUnderFire()
     {
         Start(7);

@@ -367,8 +367,8 @@ public class PlayerController : MonoBehaviour {
 				w1.damage = attacks [2].damage * stats.attack / 3f;
 				w1.parent = gameObject;
 
-				Vector2 lDir = new Vector2 (0.5f, 
-					(-0.855f * mainDir.magnitude - 0.5f * mainDir.x) / mainDir.y).normalized;
+				Vector2 lDir = new Vector2 (0.5f * mainDir.y + 0.855f * mainDir.x, 
+					-0.5f * mainDir.x + 0.855f * mainDir.y).normalized;
 				lSpark.GetComponent<Rigidbody2D> ().velocity = lDir * 25;
 			} else if (!fired && timer >= attacks [2].speed) {
 				GameObject rSpark = (GameObject)Instantiate (attacks [2].weaponPrefab.transform.GetChild (1).gameObject,
@@ -379,8 +379,8 @@ public class PlayerController : MonoBehaviour {
 				w2.damage = attacks [2].damage * stats.attack / 3f;
 				w2.parent = gameObject;
 
-				Vector2 rDir = new Vector2 (-0.5f, 
-					(0.855f * mainDir.magnitude - 0.5f * mainDir.x) / mainDir.y).normalized;
+				Vector2 rDir = new Vector2 (-0.5f * mainDir.y + 0.855f * mainDir.x, 
+					0.5f * mainDir.x + 0.855f * mainDir.y).normalized;
 				rSpark.GetComponent<Rigidbody2D> ().velocity = rDir * 25;
 				fired = true;
 			}
