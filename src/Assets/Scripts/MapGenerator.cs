@@ -85,13 +85,13 @@ public class MapGenerator : MonoBehaviour
             for (int y = i; y < height - i; y++)
             {
                 int count = 0;
-                for (int x = -1; x < 2; x++)
+                for (int dx = -1; dx < 2; dx++)
                 {
-                    for (int j = -1; j < 2; j++)
+                    for (int dy = -1; dy < 2; dy++)
                     {
-                        if (x != 0 || j != 0)
+                        if (dx != 0 || dy != 0)
                         {
-                            if (map[i + x, y + j])
+                            if (map[i + dx, y + dy])
                             {
                                 count++;
                             }
@@ -107,16 +107,16 @@ public class MapGenerator : MonoBehaviour
                     map[i, y] = false;
                 }
             }
-            for (int j = i; j < width - i; j++)
+            for (int x = i; x < width - i; x++)
             {
                 int count = 0;
-                for (int x = -1; x < 2; x++)
+                for (int dx = -1; dx < 2; dx++)
                 {
-                    for (int y = -1; y < 2; y++)
+                    for (int dy = -1; dy < 2; dy++)
                     {
-                        if (x != 0 || y != 0)
+                        if (dx != 0 || dy != 0)
                         {
-                            if (map[j + x, height - i - 1 + y])
+                            if (map[x + dx, height - i - 1 + dy])
                             {
                                 count++;
                             }
@@ -125,23 +125,23 @@ public class MapGenerator : MonoBehaviour
                 }
                 if (count > 4)
                 {
-                    map[j, height - i - 1] = true;
+                    map[x, height - i - 1] = true;
                 }
                 else
                 {
-                    map[j, height - i - 1] = false;
+                    map[x, height - i - 1] = false;
                 }
             }
             for (int y = height - i - 1; y >= i; y--)
             {
                 int count = 0;
-                for (int j = -1; j < 2; j++)
+                for (int dx = -1; dx < 2; dx++)
                 {
-                    for (int z = -1; z < 2; z++)
+                    for (int dy = -1; dy < 2; dy++)
                     {
-                        if (j != 0 || z != 0)
+                        if (dx != 0 || dy != 0)
                         {
-                            if (map[width - i - 1 + j, y + z])
+                            if (map[width - i - 1 + dx, y + dy])
                             {
                                 count++;
                             }
@@ -160,13 +160,13 @@ public class MapGenerator : MonoBehaviour
             for (int x = width - i - 1; x >= i; x--)
             {
                 int count = 0;
-                for (int y = -1; y < 2; y++)
+                for (int dx = -1; dx < 2; dx++)
                 {
-                    for (int j = -1; j < 2; j++)
+                    for (int dy = -1; dy < 2; dy++)
                     {
-                        if (y != 0 || j != 0)
+                        if (dx != 0 || dy != 0)
                         {
-                            if (map[x + y, i + j])
+                            if (map[x + dx, i + dy])
                             {
                                 count++;
                             }
