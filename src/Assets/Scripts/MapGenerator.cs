@@ -56,7 +56,7 @@ public class MapGenerator : MonoBehaviour
         {
             for (int y = 0; y < height; y++)
             {
-                map[x, y] = Random.Range(0.0f, 1.0f) < fillPercent ? true : false;
+                map[x, y] = Random.Range(0.0f, 1.0f) < fillPercent;
             }
         }
         for (int x = 0; x < width; x++)
