@@ -175,7 +175,7 @@ public class GameManager : MonoBehaviour
     public void FadeOut(Gate.Direction exitGate)
     {
         counter = 0;
-        StartCoroutine(WaitForStuff(exitGate));
+        StartCoroutine(ChangeRoom(exitGate));
     }
 
     public void End(bool win)
@@ -264,7 +264,7 @@ public class GameManager : MonoBehaviour
         roomsTravelled++;
     }
 
-    IEnumerator WaitForStuff(Gate.Direction exitGate)
+    IEnumerator ChangeRoom(Gate.Direction exitGate)
     {
         while (counter < fadeTimer)
         {
